@@ -57,6 +57,7 @@ namespace TargetLibrary
 			base.CenterPanelVisible = true;
 			base.HelpVisible = false;
 			base.CloseVisible = true;
+			CloseAction += OnCloseClicked;
 			AdjustFormToUsersResolution();
 		}
 

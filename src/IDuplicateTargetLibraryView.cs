@@ -1,5 +1,5 @@
 using System;
-using XRite.Utility;
+using AlraLio.Utility;
 using System.Windows.Forms;
 using ATSIICore;
 

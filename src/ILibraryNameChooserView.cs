@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using XRite.Utility;
+using AlraLio.Utility;
 using System.Windows.Forms;
 
 namespace TargetLibrary

@@ -4,21 +4,16 @@ using System.Windows.Forms;
 using ATSIICore;
 using ATSIICore.Editors;
 using ATSIICore.Library;
-using ATSIICore.Util;
 using GenericGUI;
-using GenericGUI.Dialogs;
 using GenericGUI.Forms;
 using LibraryUI;
 using NUnit.Framework;
 using TargetLibrary.Data;
 using Rhino.Mocks;
 using Rhino.Mocks.Constraints;
-using XRite.ColorLibIII.Target;
-using XRite.Help.UI;
-using XRite.UI.TigerStudio.Dialogs;
-using XRite.Utility.IniFile;
-using XRite.Utility.Rhino;
-using XRitePantoneLive;
+using AlraLio.Help.UI;
+using AlraLio.Utility.IniFile;
+using AlraLio.Utility.Rhino;
 
 namespace TargetLibrary
 {
@@ -44,7 +39,7 @@ namespace TargetLibrary
         /// </summary>
         protected override string CreateEventHandler()
         {
-            XRite.Localization.ResourceBundle resourceBundle = ResourceBundleTargetLibrary.GetResourceBundleTargetLibrary();
+            AlraLio.Localization.ResourceBundle resourceBundle = ResourceBundleTargetLibrary.GetResourceBundleTargetLibrary();
             String title = String.Format(resourceBundle.GetString("Create: {0}"), m_model.GetLibraryType());
             String strLabel = resourceBundle.GetString("TargetLibraryName");
             String strButton = resourceBundle.GetString("Finish");

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AlraLio.ColorEnumerations;
+using ColorStructs = AlraLio.ColorEnumerations.ColorStructs;
 using ATSIICore;
 using ATSIICore.Calculations;
 using ATSIICore.DefaultSettings;

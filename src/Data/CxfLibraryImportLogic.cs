@@ -4,10 +4,10 @@ using System.Xml;
 using System.Xml.Linq;
 using ATSIICore;
 using ATSIICore.Targets;
-using XRite.ColorEnumerations;
-using XRite.ColorEnumerations.ColorStructs;
-using XRite.Utility.Cxf;
-using XRite.Utility.CxF2;
+using AlraLio.ColorEnumerations;
+using AlraLio.ColorEnumerations.ColorStructs;
+using AlraLio.Utility.Cxf;
+using AlraLio.Utility.CxF2;
 using TargetLibrary.Import;
 
 namespace TargetLibrary.Data

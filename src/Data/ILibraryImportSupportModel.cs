@@ -1,5 +1,4 @@
 using ATSIICore.Targets;
-using ATSIICore.Database;
 using ATSIICore;
 
 namespace TargetLibrary.Data

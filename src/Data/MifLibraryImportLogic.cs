@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using System.IO;
 using ATSIICore;
 using ATSIICore.Targets;
-using XRite.ColorEnumerations;
-using XRite.Utility;
-using XRite.Utility.Mif;
+using AlraLio.ColorEnumerations;
+using AlraLio.Utility;
+using AlraLio.Utility.Mif;
 
 namespace TargetLibrary.Data
 {

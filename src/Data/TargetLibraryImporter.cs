@@ -32,9 +32,12 @@ namespace TargetLibrary.Data
         {
             ILibraryImportLogic importLogic = GetImportLogicByExtension(fileName);
 
-            // The Yes/No answer to the import prompt is taken as whether the file holds G7
-            // targets.
-            var isG7Targets = _showerWaitDialog.PopupYesNoMessageBox(importLogic.PromptMessage, importLogic.PromptTitle);
+            // Only the CGATS reader asks whether the file holds G7 targets; the other readers ask
+            // whether to continue, so for them a No ends the import.
+            var answer = _showerWaitDialog.PopupYesNoMessageBox(importLogic.PromptMessage, importLogic.PromptTitle);
+            var isG7Targets = answer && importLogic is CGATSTargetImporter;
+            if (!answer && !(importLogic is CGATSTargetImporter))
+                return;
 
             if (isG7Targets && !_configurationSettings.IsG7Enabled())
                 throw new ApplicationException(ResourceBundleTargetLibrary.GetResourceBundleTargetLibrary().GetString("The importing of G7 targets not supported with current license.  Please contact your vendor for licensing options."));

@@ -363,7 +363,7 @@ namespace TargetLibrary.Data
 			{
 				Expect.Call(_configurationSettingsMock.IsMIFEnabled()).Return(false);
 				ReplayAndVerify(() => {
-					  Assert.AreEqual("Target Tolerance Library files (*.ttl)|*.ttl|CxF, CxF2 and CxF3 Files (*.cxf)|*.cxf", m_model.GetFileFilterString(true));
+					  Assert.AreEqual("Target Tolerance Library files (*.ttl)|*.ttl|CxF, CxF2 and CxF3 Files (*.cxf)|*.cxf|CGATS Files (*.txt)|*.txt", m_model.GetFileFilterString(true));
 				  });
 			}
 
@@ -372,7 +372,7 @@ namespace TargetLibrary.Data
 			{
 				Expect.Call(_configurationSettingsMock.IsMIFEnabled()).Return(true);
 				ReplayAndVerify(() => {
-					  Assert.AreEqual("Target Tolerance Library files (*.ttl)|*.ttl|Mif Files (*.mif)|*.mif|CxF, CxF2 and CxF3 Files (*.cxf)|*.cxf", m_model.GetFileFilterString(true));
+					  Assert.AreEqual("Target Tolerance Library files (*.ttl)|*.ttl|Mif Files (*.mif)|*.mif|CxF, CxF2 and CxF3 Files (*.cxf)|*.cxf|CGATS Files (*.txt)|*.txt", m_model.GetFileFilterString(true));
 				  });
 			}
 
@@ -495,8 +495,8 @@ namespace TargetLibrary.Data
 			{
 				m_colorDataSourceMock.m_arrColorGroups.Add(new TemplateColorGroup{Name="Library 1"});
 				m_colorDataSourceMock.m_arrColorGroups.Add(new TemplateColorGroup{Name="Library 2"});
-				// Selects by index into the list cached by the earlier reload. The groups added
-				// here are visible because the model holds the mock's own list instance.
+				// Selects by index into the list cached by the reload, so the reload follows the adds.
+				m_model.ReloadItemNames();
 				m_model.ItemListIndex = 0;
 				Expect.Call(_targetDataSourceMock.ListTargetNames("Library 1")).Return(new ArrayList());
 
@@ -511,6 +511,7 @@ namespace TargetLibrary.Data
 			{
 				m_colorDataSourceMock.m_arrColorGroups.Add(new TemplateColorGroup { Name = "Library 1" });
 				m_colorDataSourceMock.m_arrColorGroups.Add(new TemplateColorGroup { Name = "Library 2" });
+				m_model.ReloadItemNames();
 				m_model.ItemListIndex = 1;
 				var targets = new ArrayList();
 				targets.Add("Target 1");
@@ -527,19 +528,10 @@ namespace TargetLibrary.Data
 			{
 				SetUpGetLibraryTargetsToWrite("Some Lib", false, true, true);
 
-				var targetColor2 = Mocks.CreateMock<TargetColor>();
-				Expect.Call(_targetMock2.TargetColor).Return(targetColor2);
-
-				var colorData2 = Mocks.CreateMock<ColorData>();
-				// Stubs the first ColorData of the list. The loop under test walks the whole list,
-				// so this setup must match what that enumeration returns.
-				Expect.Call(targetColor2.ColorDataList.First()).Return(colorData2);
-				Expect.Call(colorData2.IsReflsAvailable()).Return(false);
-				Expect.Call(colorData2.IsLabAvailable()).Return(true);
-
-				Expect.Call(targetColor2.ColorName).Return("second color");
-				Expect.Call(colorData2.GetLab()).Return(new CIELABCOORD(5, 6, 7));
-				Expect.Call(colorData2.GetIllumObs()).Return(EIllumObs.D50_2);
+				// The loop under test walks the colour's whole ColorData list, so the colour and its
+				// data are real objects with one Lab entry.
+				var colorData2 = new ColorData(new CIELABCOORD(5, 6, 7), EIllumObs.D50_2, EDensityStatus.Status_T, ECalSpaceType.Lab, DeviceMeasurementCondition.M0);
+				Expect.Call(_targetMock2.TargetColor).Return(TargetColor.CreateSolid("second color", null, 0, null, new List<ColorData> { colorData2 }));
 
 				_cxfPaletteBuilderMock.Write(null, null);
 				LastCall.IgnoreArguments().Do(
@@ -567,28 +559,12 @@ namespace TargetLibrary.Data
 			{
 				SetUpGetLibraryTargetsToWrite("Some Lib", true, true, true);
 
-				var targetColor1 = Mocks.CreateMock<TargetColor>();
-				Expect.Call(_targetMock1.TargetColor).Return(targetColor1);
-				var colorData1 = Mocks.CreateMock<ColorData>();
-				Expect.Call(targetColor1.ColorDataList.First()).Return(colorData1);
-				Expect.Call(colorData1.IsReflsAvailable()).Return(true);
-				Expect.Call(targetColor1.ColorName).Return("first color");
-
+				// Real colours: the loop under test walks each colour's whole ColorData list.
 				var refls = new[] { 1.0, 2.0, 3.0, 4.0 };
-				Expect.Call(colorData1.GetRefls()).Return(refls);
-				Expect.Call(colorData1.GetIllumObs()).Return(EIllumObs.D50_2);
-
-				var targetColor2 = Mocks.CreateMock<TargetColor>();
-				Expect.Call(_targetMock2.TargetColor).Return(targetColor2);
-
-				var colorData2 = Mocks.CreateMock<ColorData>();
-				Expect.Call(targetColor2.ColorDataList.First()).Return(colorData2);
-				Expect.Call(colorData2.IsReflsAvailable()).Return(false);
-				Expect.Call(colorData2.IsLabAvailable()).Return(true);
-
-				Expect.Call(targetColor2.ColorName).Return("second color");
-				Expect.Call(colorData2.GetLab()).Return(new CIELABCOORD(5, 6, 7));
-				Expect.Call(colorData2.GetIllumObs()).Return(EIllumObs.D65_10);
+				var colorData1 = new ColorData(refls, EIllumObs.D50_2, EDensityStatus.Status_T, ECalSpaceType.Lab, DeviceMeasurementCondition.M0);
+				Expect.Call(_targetMock1.TargetColor).Return(TargetColor.CreateSolid("first color", null, 0, null, new List<ColorData> { colorData1 }));
+				var colorData2 = new ColorData(new CIELABCOORD(5, 6, 7), EIllumObs.D65_10, EDensityStatus.Status_T, ECalSpaceType.Lab, DeviceMeasurementCondition.M0);
+				Expect.Call(_targetMock2.TargetColor).Return(TargetColor.CreateSolid("second color", null, 0, null, new List<ColorData> { colorData2 }));
 
 				// Checks the palette in the callback. The first sample keeps the same reflectance
 				// array and has no Lab values. The second has Lab 5, 6, 7 and its own illuminant,
@@ -661,7 +637,7 @@ namespace TargetLibrary.Data
 		/// <summary>
 		/// Builds a filter for a file dialog as "label|pattern" pairs joined by '|'. The Mif entry
 		/// is offered only for import and only when the configuration enables MIF. Import lists the
-		/// older CxF versions as well; export lists CxF3 only. Labels come from the resource
+		/// older CxF versions and CGATS as well; export lists CxF3 only. Labels come from the resource
 		/// bundle, so they follow the current localization.
 		/// </summary>
 		public override string GetFileFilterString(bool bForImport)
@@ -672,7 +648,7 @@ namespace TargetLibrary.Data
 		           + "|" + (bForImport
 		                    	? resourceBundle.GetString("CxF, CxF2 and CxF3 Files")
 		                    	: resourceBundle.GetString("CxF3 Files")) + string.Format(" (*{0})|*{0}", ".cxf")
-		           + "|CGATS Files (*.txt)|*.txt";
+		           + (bForImport ? "|CGATS Files (*.txt)|*.txt" : string.Empty);
 		}
 
 

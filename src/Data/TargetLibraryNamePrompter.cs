@@ -2,10 +2,9 @@ using System.Windows.Forms;
 using ATSIICore.ColorLibrary;
 using GenericGUI;
 using TargetLibrary.Data;
-using XRite.ColorEnumerations;
-using XRite.Help;
-using XRite.Localization;
-using XRite.Utility.Application;
+using AlraLio.ColorEnumerations;
+using AlraLio.Localization;
+using AlraLio.Utility.Application;
 
 namespace TargetLibrary.Data
 {

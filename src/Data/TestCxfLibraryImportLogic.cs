@@ -7,11 +7,11 @@ using ATSIICore.Targets;
 using NUnit.Framework;
 using TargetLibrary.Data;
 using TargetLibrary.Import;
-using XRite.ColorEnumerations;
-using XRite.Utility;
-using XRite.Utility.Cxf;
-using XRite.Utility.CxF2;
-using XRite.Utility.Rhino;
+using AlraLio.ColorEnumerations;
+using AlraLio.Utility;
+using AlraLio.Utility.Cxf;
+using AlraLio.Utility.CxF2;
+using AlraLio.Utility.Rhino;
 
 namespace TargetLibrary.Data
 {
@@ -20,8 +20,8 @@ namespace TargetLibrary.Data
    {
       private DefaultTargetGenerator _defaultTargetGeneratorMock;
       private CxfParser _cxf1ParserMock;
-      private XRite.Utility.CxF2.ICxfPaletteBuilder _cxf2PaletteBuilderMock;
-      private XRite.Utility.CxF2.ICxfPaletteBuilder _cxf3PaletteBuilderMock;
+      private AlraLio.Utility.CxF2.ICxfPaletteBuilder _cxf2PaletteBuilderMock;
+      private AlraLio.Utility.CxF2.ICxfPaletteBuilder _cxf3PaletteBuilderMock;
       private IMifAndCxfTargetValidator _mifAndCxfTargetValidatorMock;
       private CxfLibraryImportLogic _cxfLibraryImportLogic;
       private TargetInk _targetInkMock1;
@@ -34,9 +34,9 @@ namespace TargetLibrary.Data
          var targetEditLogicMock = Mocks.CreateMock<TargetImportLogic>();
          _defaultTargetGeneratorMock = Mocks.CreateMock<DefaultTargetGenerator>();
          _cxf1ParserMock = Mocks.CreateMock<CxfParser>();
-         _cxf2PaletteBuilderMock = Mocks.CreateMock<XRite.Utility.CxF2.ICxfPaletteBuilder>();
+         _cxf2PaletteBuilderMock = Mocks.CreateMock<AlraLio.Utility.CxF2.ICxfPaletteBuilder>();
          _mifAndCxfTargetValidatorMock = Mocks.CreateMock<IMifAndCxfTargetValidator>();
-         _cxf3PaletteBuilderMock = Mocks.CreateMock<XRite.Utility.CxF2.ICxfPaletteBuilder>();
+         _cxf3PaletteBuilderMock = Mocks.CreateMock<AlraLio.Utility.CxF2.ICxfPaletteBuilder>();
          _cxf3ExactBuilder = Mocks.CreateMock<ICxf3ExactManagerImport>();
 
          _cxfLibraryImportLogic = new CxfLibraryImportLogic(_defaultTargetGeneratorMock, _cxf1ParserMock,

@@ -6,7 +6,7 @@ using ATSIICore.Data;
 using ATSIICore.Targets;
 using NUnit.Framework;
 using TargetLibrary.Data;
-using XRite.Utility.Rhino;
+using AlraLio.Utility.Rhino;
 
 namespace TargetLibrary.Data
 {

@@ -1,13 +1,10 @@
 using ATSIICore;
-using ATSIICore.Constants;
-using ATSIICore.Exceptions;
 using ATSIICore.Targets;
 using NUnit.Framework;
-using TargetLibrary.Exceptions;
-using XRite.ColorEnumerations;
-using XRite.Localization;
-using XRite.Utility;
-using XRite.Utility.Rhino;
+using AlraLio.ColorEnumerations;
+using AlraLio.Localization;
+using AlraLio.Utility;
+using AlraLio.Utility.Rhino;
 
 namespace TargetLibrary.Data
 {

@@ -2,9 +2,9 @@ using ATSIICore;
 using ATSIICore.Data;
 using ATSIICore.Targets;
 using NUnit.Framework;
-using XRite.Localization;
-using XRite.Utility;
-using XRite.Utility.Rhino;
+using AlraLio.Localization;
+using AlraLio.Utility;
+using AlraLio.Utility.Rhino;
 
 namespace TargetLibrary.Data
 {

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using ATSIICore;
 using ATSIICore.Data;
 using ATSIICore.Targets;
-using XRite.ColorEnumerations;
-using XRite.Localization;
-using XRite.Utility;
+using AlraLio.ColorEnumerations;
+using AlraLio.Localization;
+using AlraLio.Utility;
 
 namespace TargetLibrary.Data
 {

@@ -7,7 +7,6 @@ namespace TargetLibrary.Import
     using System.Linq;
     using ATSIICore.Utility;
     using ColorBar;
-    using GrayBalance;
 
     /// <summary>
     /// Methods for importing an exactgraybalance target set from a CxF file.

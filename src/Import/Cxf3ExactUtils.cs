@@ -8,7 +8,8 @@ using System.Xml.Linq;
 
 using com.colorexchangeformat.v3;
 
-using XRite.ColorEnumerations;
+using AlraLio.ColorEnumerations;
+using ColorStructs = AlraLio.ColorEnumerations.ColorStructs;
 
 using Object = com.colorexchangeformat.v3.Object;
 

@@ -8,7 +8,7 @@ using ColorBar;
 using NUnit.Framework;
 using Rhino.Mocks;
 using TargetLibrary.Import;
-using XRite.ColorEnumerations;
+using AlraLio.ColorEnumerations;
 
 namespace TargetLibrary.Import
 {
@@ -126,7 +126,7 @@ namespace TargetLibrary.Import
             // Arms the M1 expectations from SetUp before the import reads defaults.
             _mocks.ReplayAll();
             Target target = _import.BuildTargetLibrary(
-                "..\\..\\UnitTestfiles\\G7-P1-wb-M1-13-T-v4.cxf")[3];
+                "..\\..\\UnitTestFiles\\G7-P1-wb-M1-13-T-v4.cxf")[3];
             Assert.IsInstanceOfType(typeof(TargetInk), target);
 
             TargetColor targetColor = target.TargetColor;
@@ -163,7 +163,7 @@ namespace TargetLibrary.Import
             // The new repository from SetUpM0 has to be replayed too before the import runs.
             _mocks.ReplayAll();//Now play all again
             Target[] targets = _import.BuildTargetLibrary(
-                "..\\..\\UnitTestfiles\\DensityTest.cxf");
+                "..\\..\\UnitTestFiles\\DensityTest.cxf");
             Target target = targets[0];
             Assert.IsInstanceOfType(typeof(TargetPaper), target);
 
@@ -232,7 +232,7 @@ namespace TargetLibrary.Import
         {
             _mocks.ReplayAll();
             Target target = _import.BuildTargetLibrary(
-                "..\\..\\UnitTestfiles\\PSOPC1_B_A255075.cxf")[2];
+                "..\\..\\UnitTestFiles\\PSOPC1_B_A255075.cxf")[2];
             Assert.IsInstanceOfType(typeof(TargetInk), target);
 
             TargetColor targetColor = target.TargetColor;
@@ -260,7 +260,7 @@ namespace TargetLibrary.Import
         {
             _mocks.ReplayAll();
             Target target = _import.BuildTargetLibrary(
-                "..\\..\\UnitTestfiles\\G7-P1-wb-M1-13-T-v4.cxf")[0];
+                "..\\..\\UnitTestFiles\\G7-P1-wb-M1-13-T-v4.cxf")[0];
 
             TargetColor targetColor = target.TargetColor;
             Assert.AreEqual("Paper-P1-wb-M1-13-v4", targetColor.ColorName);
@@ -280,7 +280,7 @@ namespace TargetLibrary.Import
 
             _mocks.ReplayAll();
             Target[] targets = _import.BuildTargetLibrary(
-                "..\\..\\UnitTestfiles\\PSOPC1_B_A255075.cxf");
+                "..\\..\\UnitTestFiles\\PSOPC1_B_A255075.cxf");
             // Index 5 is expected to be the magenta plus yellow overprint, built after its two
             // solids at 3 and 4.
             TargetOverprint target = targets[5] as TargetOverprint;
@@ -307,7 +307,7 @@ namespace TargetLibrary.Import
 
             _mocks.ReplayAll();
             Target[] targets = _import.BuildTargetLibrary(
-                "..\\..\\UnitTestfiles\\G7-P1-wb-M1-13-T-v4.cxf");
+                "..\\..\\UnitTestFiles\\G7-P1-wb-M1-13-T-v4.cxf");
             // In this file index 5 is the gray balance, made from the 25 percent tints of cyan,
             // magenta and yellow.
             TargetGrayBalance target = targets[5] as TargetGrayBalance;

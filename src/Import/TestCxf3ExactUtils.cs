@@ -2,7 +2,7 @@ using ATSIICore;
 using com.colorexchangeformat.v3;
 using NUnit.Framework;
 using TargetLibrary.Import;
-using XRite.ColorEnumerations;
+using AlraLio.ColorEnumerations;
 
 namespace TargetLibrary.Import
 {
