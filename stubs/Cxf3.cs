@@ -11,8 +11,8 @@
 // "EXTERNAL_DEVICE"). A part that is unknown is left out and reads back as eUnknown, UNKNOWN or NotAssigned.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
-using System.Xml;
 using System.Xml.Linq;
 using AlraLio.ColorEnumerations;
 using AlraLio.Utility.Cxf;
@@ -90,7 +90,7 @@ namespace AlraLio.Utility.CxF3
                 string specId = SpecId(sample, specIds, specs);
                 XElement values = sample.HasReflValues
                     ? new XElement(Ns + "ReflectanceSpectrum", new XAttribute("ColorSpecification", specId), new XAttribute("StartWL", 400),
-                        string.Join(" ", sample.ReflValues.Select(r => XmlConvert.ToString(r / 100))))
+                        string.Join(" ", sample.ReflValues.Select(r => (r / 100).ToString("G15", CultureInfo.InvariantCulture))))
                     : new XElement(Ns + "ColorCIELab", new XAttribute("ColorSpecification", specId),
                         new XElement(Ns + "L", sample.LabL), new XElement(Ns + "A", sample.LabA), new XElement(Ns + "B", sample.LabB));
                 objects.Add(new XElement(Ns + "Object", new XAttribute("ObjectType", "Standard"), new XAttribute("Name", sample.SampleName),

@@ -75,6 +75,10 @@ namespace TargetLibrary.Data
 			Assert.AreEqual(ECalSpaceType.XRGA, spot.GetCalibrationSpaceType());
 			model.WriteLibrary("Lib B", "TestLibB.ttl");
 			Assert.AreEqual(File.ReadAllText("TestLibA.ttl").Replace("\"Lib A\"", "\"Lib B\""), File.ReadAllText("TestLibB.ttl"));
+			// Deleting a library deletes every kind of target it holds, and then the library.
+			model.RemoveLibraryItem("Lib A");
+			Assert.IsTrue(model.IsLastRemoveComplete());
+			CollectionAssert.AreEqual(new[] { "Lib B" }, store.ListTargetLibraryNames());
 		}
 
 		[Test]
