@@ -5,8 +5,9 @@
 // rebuilt here):
 // - CIELAB: CIE 1931 2-degree colour-matching functions and the CIE D50 relative spectral power distribution.
 // - Visual density v: -log10 of the D50 luminance factor Y.
-// - Broad-band statuses (A, T, E, EX, TXP, HiFi, Hexachrome): red filter (cyan density c) = the red lobe of CIE
-//   x-bar (500 nm and up), green filter (magenta density m) = CIE y-bar, blue filter (yellow density y) = CIE z-bar.
+// - Broad-band statuses (A, T, E, EX, TXP, HiFi, Hexachrome): the CIE 1931 functions cut to three bands that do not
+//   overlap: red filter (cyan density c) = x-bar from 580 nm, green filter (magenta density m) = y-bar from 500 to
+//   570 nm, blue filter (yellow density y) = z-bar.
 // - Narrow-band status I: the reflectance at 625 nm (red), 535 nm (green) and 430 nm (blue).
 // - Spectral statuses (Spectral, Spectral_X): the highest density at a single wavelength within the red
 //   (580-700 nm), green (480-580 nm) and blue (400-500 nm) bands.
@@ -73,8 +74,11 @@ namespace AlraLio.ColorMath
             99.04, 95.72, 98.86, 95.67, 98.19, 103.00, 99.13, 87.38, 91.60
         };
 
-        /// <summary>The red lobe of x-bar: zero below 500 nm.</summary>
-        private static readonly double[] RedFilter = XBar.Select((w, i) => i >= 10 ? w : 0.0).ToArray();
+        /// <summary>x-bar from 580 nm.</summary>
+        private static readonly double[] RedFilter = XBar.Select((w, i) => i >= 18 ? w : 0.0).ToArray();
+
+        /// <summary>y-bar from 500 to 570 nm.</summary>
+        private static readonly double[] GreenFilter = YBar.Select((w, i) => i >= 10 && i <= 17 ? w : 0.0).ToArray();
 
         private static readonly double[] Luminance = YBar.Select((w, i) => w * D50[i]).ToArray();
 
@@ -124,7 +128,7 @@ namespace AlraLio.ColorMath
                 case EDensityStatus.DS_Spectral_X:
                     return new StatusDensities(v, PeakDensity(refls, 18, 30), PeakDensity(refls, 8, 18), PeakDensity(refls, 0, 10));
                 default:
-                    return new StatusDensities(v, Weighted(RedFilter, refls), Weighted(YBar, refls), Weighted(ZBar, refls));
+                    return new StatusDensities(v, Weighted(RedFilter, refls), Weighted(GreenFilter, refls), Weighted(ZBar, refls));
             }
         }
 

@@ -336,6 +336,12 @@ namespace ATSIICore.Targets
             get { return _tintPercents[0]; }
         }
 
+        /// <summary>The three tint percents given at creation (-1 where none).</summary>
+        internal int[] TintPercents
+        {
+            get { return _tintPercents; }
+        }
+
         /// <summary>The condition of the first colour data (of the first component for a colour without data).</summary>
         public DeviceMeasurementCondition ColorimetricMeasurementCondition
         {

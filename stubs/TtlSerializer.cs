@@ -2,7 +2,7 @@
 // layout is not public, so this is a stand-in format of this program, plain XML:
 //   <TargetLibrary>
 //     <Target kind="TargetInk|TargetPaper|TargetOverprint|Target3ColorOverprint|TargetGrayBalance|Target">
-//       <Color name group patchType densityResponse standardType tint1>       (the target colour)
+//       <Color name group patchType densityResponse standardType tints>       (the target colour)
 //         <ColorData illumObs densityStatus calibrationStandard colorimetric densitometric>
 //           <Reflectances>31 percent values, 400..700 nm</Reflectances>   (each of the three only when present)
 //           <Lab L a b/>  <Densities v c m y/>
@@ -155,7 +155,7 @@ namespace ATSIICore.Data
             return new XElement("Color",
                 new XAttribute("name", color.ColorName), new XAttribute("group", color.ColorGroupName ?? string.Empty),
                 new XAttribute("patchType", color.ColorType), new XAttribute("densityResponse", color.DensityResponse),
-                new XAttribute("standardType", color.StandardType), new XAttribute("tint1", color.TintPercent1),
+                new XAttribute("standardType", color.StandardType), new XAttribute("tints", string.Join(" ", color.TintPercents)),
                 color.ColorDataList.Select(WriteColorData),
                 new[] { color.Color1, color.Color2, color.Color3 }.Where(c => c != null).Select(WriteColor));
         }
@@ -168,11 +168,12 @@ namespace ATSIICore.Data
             {
                 group = groups[groupName] = new TemplateColorGroup { Name = groupName };
             }
+            int[] tints = ((string)element.Attribute("tints")).Split(' ').Select(int.Parse).ToArray();
             List<TargetColor> components = element.Elements("Color").Select(c => ReadColor(c, groups)).ToList();
             var color = new TargetColor(element.Elements("ColorData").Select(ReadColorData).ToList(),
                 components.ElementAtOrDefault(0), components.ElementAtOrDefault(1), components.ElementAtOrDefault(2),
                 group, (string)element.Attribute("name"), ParseEnum<EPatchType>(element, "patchType"),
-                ParseEnum<EDensityResponse>(element, "densityResponse"), (int)element.Attribute("tint1"), -1, -1);
+                ParseEnum<EDensityResponse>(element, "densityResponse"), tints[0], tints[1], tints[2]);
             color.StandardType = ParseEnum<EStandardType>(element, "standardType");
             return color;
         }
