@@ -53,10 +53,14 @@ namespace TargetLibrary
             _model.ItemListIndex = _model.GetItemNames().IndexOf(libraryName);
         }
 
+        private static List<ColorData> Lab()
+        {
+            return new List<ColorData> { new ColorData(new CIELABCOORD(50, 10, -10), EIllumObs.D50_2, EDensityStatus.DS_T, ECalSpaceType.Lab, DeviceMeasurementCondition.M0) };
+        }
+
         private void StoreTarget(string libraryName, string colorName)
         {
-            var color = TargetColor.CreateSolid(colorName, new TemplateColorGroup { Name = libraryName }, 0, null, new List<ColorData>
-                { new ColorData(new CIELABCOORD(50, 10, -10), EIllumObs.D50_2, EDensityStatus.DS_T, ECalSpaceType.Lab, DeviceMeasurementCondition.M0) });
+            var color = TargetColor.CreateSolid(colorName, new TemplateColorGroup { Name = libraryName }, 0, null, Lab());
             _model.StoreTarget(_generator.GenerateDefaultTargetInkForTargetColor(color));
         }
 
@@ -126,13 +130,17 @@ namespace TargetLibrary
             _model.CreateTargetLibrary("Lib A", null, 0, null, 0);
             StoreTarget("Lib A", "Cyan");
             StoreTarget("Lib A", "Magenta");
+            // An overprint has no colour data of its own, only its inks have.
+            var group = new TemplateColorGroup { Name = "Lib A" };
+            _model.StoreTarget(_generator.GenerateDefaultTargetOverprintForTargetColor(
+                TargetColor.CreateOverprint(group, "Cyan", group, 0, null, Lab(), "Magenta", group, 0, null, Lab())));
             var view = OpenDuplicateDialog();
             Assert.AreEqual("Copy of Lib A", view.NewLibraryName);
 
             view.Ok("Lib B");
             Assert.AreEqual(DialogResult.OK, view.Result);
-            Assert.AreEqual(new ArrayList { "Cyan", "Magenta" }, _store.ListTargetNames("Lib B"));
-            Assert.AreEqual(new ArrayList { "Cyan", "Magenta" }, _store.ListTargetNames("Lib A"));
+            Assert.AreEqual(new ArrayList { "Cyan", "Magenta", "Cyan+Magenta" }, _store.ListTargetNames("Lib B"));
+            Assert.AreEqual(new ArrayList { "Cyan", "Magenta", "Cyan+Magenta" }, _store.ListTargetNames("Lib A"));
             Assert.AreEqual("Lib A", _store.LoadTarget("Cyan", "Lib A").TargetColor.ColorGroupName);
             Assert.AreEqual("Lib B", _store.LoadTarget("Cyan", "Lib B").TargetColor.ColorGroupName);
         }

@@ -54,7 +54,7 @@ namespace ATSIICore
 
 namespace ATSIICore.Targets
 {
-    public enum ETargetType { CHARACTERIZED, TEMPLATE }
+    public enum ETargetType { CHARACTERIZED, TEMPLATE, COMPOSITE }
 
     public enum EStandardType { StandardSpectral, etOEM_ISO, etOEM_G7, ISO13655 = etOEM_ISO, G7 = etOEM_G7 }
 

@@ -46,10 +46,20 @@ namespace ATSIICore.Targets
             get { return _targetColor; }
         }
 
-        /// <summary>CHARACTERIZED for targets of a characterization standard (ISO, G7), TEMPLATE otherwise.</summary>
+        /// <summary>
+        /// COMPOSITE for a colour without colour data of its own (an overprint or gray balance made of other
+        /// colours); otherwise CHARACTERIZED for targets of a characterization standard (ISO, G7), TEMPLATE for the rest.
+        /// </summary>
         public ETargetType TargetType
         {
-            get { return TargetColor.StandardType == EStandardType.StandardSpectral ? ETargetType.TEMPLATE : ETargetType.CHARACTERIZED; }
+            get
+            {
+                if (TargetColor.ColorDataList.Count == 0)
+                {
+                    return ETargetType.COMPOSITE;
+                }
+                return TargetColor.StandardType == EStandardType.StandardSpectral ? ETargetType.TEMPLATE : ETargetType.CHARACTERIZED;
+            }
         }
 
         /// <summary>The target colour followed by the colours it is made of.</summary>
