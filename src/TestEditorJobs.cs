@@ -159,6 +159,25 @@ namespace TargetLibrary
             Assert.AreEqual(new ArrayList { "Lib A" }, _store.ListTargetLibraryNames());
         }
 
+        [Test]
+        public void TestLibraryNameChooser()
+        {
+            _model.CreateTargetLibrary("Lib A", null, 0, null, 0);
+            _model.CreateTargetLibrary("Online", "palette-1", 1, null, 0);
+            var answers = new List<string>();
+            foreach (var choose in new Action<NameChooserView>[] { v => v.Pick("Lib A"), v => v.Ok("Lib B"), v => v.Cancel() })
+            {
+                var model = new LibraryNameChooserModel(_store, "From File");
+                var view = new NameChooserView();
+                new LibraryNameChooserPresenter(model, view, _shower);
+                Assert.AreEqual(new[] { "Lib A" }, view.Libraries);
+                Assert.AreEqual("From File", view.NewLibraryName);
+                choose(view);
+                answers.Add(view.Result + " " + model.GetSelectedLibraryName());
+            }
+            Assert.AreEqual(new[] { "OK Lib A", "OK Lib B", "Cancel " }, answers);
+        }
+
         /// <summary>The controller with its handlers callable, as the window's buttons call them.</summary>
         private class Jobs : TargetLibraryController
         {
@@ -194,6 +213,34 @@ namespace TargetLibrary
             public override bool PopupYesNoMessageBox(string message, string title) { return Answer; }
             public override void PopupErrorMessageBox(Exception exception) { Errors.Add(exception.Message); }
             public override void PopupErrorMessageBox(string text, string detail) { Errors.Add(text + detail); }
+        }
+
+        private class NameChooserView : ILibraryNameChooserView
+        {
+            public event GenericEventHandler OkButtonClicked;
+            public event GenericEventHandler CancelClicked;
+            public event GenericEventHandler LibrarySelected;
+            public string NewLibraryName { get; set; }
+            public string SelectedLibraryName { get; private set; }
+            public IList<string> Libraries;
+            public DialogResult Result = DialogResult.None;
+
+            public void Pick(string name)
+            {
+                SelectedLibraryName = name;
+                LibrarySelected();
+            }
+
+            public void Ok(string name)
+            {
+                NewLibraryName = name;
+                OkButtonClicked();
+            }
+
+            public void Cancel() { CancelClicked(); }
+            public void SetExistingLibraries(IList<string> libraries) { Libraries = libraries; }
+            public void CloseDialog() { }
+            public void SetDialogResult(DialogResult result) { Result = result; }
         }
 
         private class DuplicateView : IDuplicateTargetLibraryView
