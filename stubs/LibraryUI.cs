@@ -33,10 +33,10 @@ namespace LibraryUI
             return control;
         }
 
-        /// <summary>A name field described as "Name", accepted with "OK".</summary>
+        /// <summary>A name field described as "New name", accepted with "OK" (for renaming).</summary>
         public virtual INameUserControl CreateNameUserControl(string title, string itemName, bool itemNameEditable)
         {
-            return CreateNameUserControl(title, itemName, "Name", itemNameEditable, "OK");
+            return CreateNameUserControl(title, itemName, "New name", itemNameEditable, "OK");
         }
     }
 
@@ -167,6 +167,7 @@ namespace LibraryUI
             _listBox.Name = "_listBox";
             _listBox.Dock = DockStyle.Fill;
             _listBox.IntegralHeight = false;
+            _listBox.BackColor = Color.White;
             _listBox.Font = AlraLioFonts.Create(EFontType.MyriadPro, EFontSize.Body, EFontStyle.Regular);
             _listBox.SelectedIndexChanged += OnSelectedIndexChanged;
             Controls.Add(_listBox);
