@@ -302,11 +302,16 @@ namespace ATSIICore.Targets
 
         public TemplateColorGroup ColorGroup { get; set; }
 
-        /// <summary>The name of the colour's group; setting it moves the colour to a group of that name.</summary>
+        /// <summary>The name of the colour's group; setting it names the group, which colours built with it share.</summary>
         public string ColorGroupName
         {
             get { return ColorGroup?.Name; }
-            set { ColorGroup = new TemplateColorGroup { Name = value }; }
+            set
+            {
+                if (ColorGroup == null)
+                    ColorGroup = new TemplateColorGroup();
+                ColorGroup.Name = value;
+            }
         }
 
         public virtual EStandardType StandardType { get; set; }

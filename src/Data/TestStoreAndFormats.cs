@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using ATSIICore;
 using ATSIICore.Calculations;
 using ATSIICore.Data;
@@ -53,6 +54,8 @@ namespace TargetLibrary.Data
 			targets = targets.OrderBy(t => t.TargetColor.ColorDataList.Count == 0).ToList();
 			new CGATSTargetImporter(_settings, _generator, model).ValidateAndStoreTargets("Lib A", targets);
 			model.WriteLibrary("Lib A", "TestLibA.ttl");
+			CollectionAssert.AreEqual(new[] { "Lib A" },
+				XDocument.Load("TestLibA.ttl").Descendants("Color").Select(c => (string)c.Attribute("group")).Distinct().ToArray());
 
 			var logic = new XmlLibraryImportLogic(serializer, model, new TargetImportLogic(), new ImportTargetColorDataConverter(),
 				new ImportTargetDuplicateNameChecker(store, null), new PromptForUnknownCalStandard());
