@@ -14,6 +14,7 @@ using System.Linq;
 using System.Text;
 using AlraLio.ColorEnumerations;
 using AlraLio.ColorEnumerations.ColorStructs;
+using AlraLio.Utility.Cxf;
 
 namespace ATSIICore.Editors
 {
@@ -172,17 +173,10 @@ namespace ATSIICore.Editors
 
         private static DeviceMeasurementCondition ParseMeasurementCondition(string text)
         {
-            switch (text.Trim().ToUpperInvariant())
-            {
-                case "M0":
-                    return DeviceMeasurementCondition.M0;
-                case "M1":
-                    return DeviceMeasurementCondition.M1;
-                case "M3":
-                    return DeviceMeasurementCondition.M3;
-                default:
-                    throw new ApplicationException("Unsupported measurement condition in the CGATS file: " + text);
-            }
+            DeviceMeasurementCondition condition = CxfXml.MeasurementCondition(text.Trim().ToUpperInvariant());
+            if (condition == DeviceMeasurementCondition.NotAssigned)
+                throw new ApplicationException("Unsupported measurement condition in the CGATS file: " + text);
+            return condition;
         }
 
         private static double Number(string text)
