@@ -111,6 +111,7 @@ namespace TargetLibrary
                         ReloadListAndRefreshWidgets();
                     }
                 }
+                dlgTargetLibrary.Dispose();
             }
             catch (Exception exception)
             {

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using ATSIICore;
 using ATSIICore.Data;
@@ -10,6 +12,7 @@ using ATSIICore.Targets;
 using AlraLio.ColorEnumerations;
 using AlraLio.ColorEnumerations.ColorStructs;
 using AlraLio.Help.UI;
+using AlraLio.UI.TigerStudio.ListBox;
 using AlraLio.Utility;
 using AlraLio.Utility.Application;
 using AlraLio.Utility.IniFile;
@@ -18,6 +21,7 @@ using GenericGUI.Forms;
 using LibraryUI;
 using NUnit.Framework;
 using TargetLibrary.Data;
+using TarTolEditor.View;
 
 namespace TargetLibrary
 {
@@ -176,6 +180,29 @@ namespace TargetLibrary
                 answers.Add(view.Result + " " + model.GetSelectedLibraryName());
             }
             Assert.AreEqual(new[] { "OK Lib A", "OK Lib B", "Cancel " }, answers);
+        }
+
+        [Test]
+        public void TestTargetChooserWithTwoTargetsOfOneName()
+        {
+            var targets = new List<Target>();
+            for (int i = 0; i < 2; i++)
+            {
+                targets.Add(_generator.GenerateDefaultTargetInkForTargetColor(TargetColor.CreateSolid("Orange", null, 0, null, Lab())));
+            }
+            using (var chooser = new FrmTargetChooser(targets))
+            {
+                chooser.LoadAvailableTargetsList();
+                Func<string, List<ListBoxItem>> items = name =>
+                    ((IDictionary<ListBoxItem, Target>)typeof(FrmTargetChooser).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chooser)).Keys.ToList();
+                Action<string, ListBoxItem> click = (handler, item) =>
+                    typeof(FrmTargetChooser).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chooser, new object[] { item });
+                var available = items("_availableTargets");
+                available.ForEach(item => click("OnAvailableTargetSelected", item));
+                Assert.AreEqual(2, items("_chosenTargets").Count);
+                click("OnChosenTargetSelected", items("_chosenTargets")[1]);
+                Assert.AreEqual(new[] { false, true }, available.Select(item => item.Enabled).ToArray());
+            }
         }
 
         /// <summary>The controller with its handlers callable, as the window's buttons call them.</summary>

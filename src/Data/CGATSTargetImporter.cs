@@ -319,7 +319,7 @@ namespace TargetLibrary.Data
 
             if (_isG7Targets)
             {
-                if (target.HasGrayBalanceTarTol(EAttributeType.NonAbsOrHalftone, m1) == true)
+                if (target.HasGrayBalanceTarTol(EAttributeType.NeutralDensity, m1) == true)
                 {
                     var dynamicG7 = new DynamicG7();
                     var substrateLab = _parser.GetSubstrateLab();
@@ -339,7 +339,7 @@ namespace TargetLibrary.Data
                     // The target density is the one derived from the patch L* against the paper
                     // L*. The action tolerance is half the control tolerance.
                     newTarTolData = new TarTolData(nd_tolerance * 0.5, nd_tolerance, substrateND, m1);
-                    target.SetTarTolData(targetColor, EAttributeType.NonAbsOrHalftone, m1, newTarTolData);
+                    target.SetTarTolData(targetColor, EAttributeType.NeutralDensity, m1, newTarTolData);
                 }
                 else
                 {

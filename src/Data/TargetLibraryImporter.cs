@@ -63,12 +63,14 @@ namespace TargetLibrary.Data
                             // Check to see if the license allows import of ISO and G7 files
                             FilterOutIsoAndG7TargetsForAUIOptions(targetList);
 
-                            var selector = new FrmTargetChooser(targetList);
-                            selector.LoadAvailableTargetsList();
-                            if (selector.ShowDialog() != System.Windows.Forms.DialogResult.OK)
-                                return;
+                            using (var selector = new FrmTargetChooser(targetList))
+                            {
+                                selector.LoadAvailableTargetsList();
+                                if (selector.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                                    return;
 
-                            targetList = selector.GetChosenTargets();
+                                targetList = selector.GetChosenTargets();
+                            }
 
                             importLogic.ValidateAndStoreTargets(userProvidedName, targetList);
                         }),

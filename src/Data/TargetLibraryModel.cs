@@ -559,12 +559,13 @@ namespace TargetLibrary.Data
 			{
 				SetUpGetLibraryTargetsToWrite("Some Lib", true, true, true);
 
-				// Real colours: the loop under test walks each colour's whole ColorData list.
+				// Real colours; the second is measured under M1 and M0, and only its M0 entry is written.
 				var refls = new[] { 1.0, 2.0, 3.0, 4.0 };
 				var colorData1 = new ColorData(refls, EIllumObs.D50_2, EDensityStatus.Status_T, ECalSpaceType.Lab, DeviceMeasurementCondition.M0);
 				Expect.Call(_targetMock1.TargetColor).Return(TargetColor.CreateSolid("first color", null, 0, null, new List<ColorData> { colorData1 }));
 				var colorData2 = new ColorData(new CIELABCOORD(5, 6, 7), EIllumObs.D65_10, EDensityStatus.Status_T, ECalSpaceType.Lab, DeviceMeasurementCondition.M0);
-				Expect.Call(_targetMock2.TargetColor).Return(TargetColor.CreateSolid("second color", null, 0, null, new List<ColorData> { colorData2 }));
+				var colorData2M1 = new ColorData(new CIELABCOORD(1, 2, 3), EIllumObs.D65_10, EDensityStatus.Status_T, ECalSpaceType.Lab, DeviceMeasurementCondition.M1);
+				Expect.Call(_targetMock2.TargetColor).Return(TargetColor.CreateSolid("second color", null, 0, null, new List<ColorData> { colorData2M1, colorData2 }));
 
 				// Checks the palette in the callback. The first sample keeps the same reflectance
 				// array and has no Lab values. The second has Lab 5, 6, 7 and its own illuminant,
@@ -591,7 +592,7 @@ namespace TargetLibrary.Data
 								Assert.AreSame("some file name", pFileName);
 							}));
 				ReplayAndVerify(() => {
-									m_model.WriteCxfLibrary("Some Lib", "some file name", DeviceMeasurementCondition.BestMatch);
+									m_model.WriteCxfLibrary("Some Lib", "some file name", DeviceMeasurementCondition.M0);
 								});
 			}
 
@@ -648,7 +649,7 @@ namespace TargetLibrary.Data
 		           + "|" + (bForImport
 		                    	? resourceBundle.GetString("CxF, CxF2 and CxF3 Files")
 		                    	: resourceBundle.GetString("CxF3 Files")) + string.Format(" (*{0})|*{0}", ".cxf")
-		           + (bForImport ? "|CGATS Files (*.txt)|*.txt" : string.Empty);
+		           + (bForImport ? "|" + resourceBundle.GetString("CGATS Files") + string.Format(" (*{0})|*{0}", ".txt") : string.Empty);
 		}
 
 
@@ -779,8 +780,8 @@ namespace TargetLibrary.Data
 		}
 
 		/// <summary>
-		/// Turns every ColorData entry of every target into one sample, so a target can add several
-		/// samples. Reflectances win over Lab when both are present.
+		/// Turns one ColorData entry of every target into one sample: the entry measured under the
+		/// chosen condition, else the first. Reflectances win over Lab when both are present.
 		/// </summary>
 		private CxfPalette GetLibraryAsCxfPalette(string libraryName, Target[] libraryTargets, DeviceMeasurementCondition measCond)
 		{
@@ -790,6 +791,10 @@ namespace TargetLibrary.Data
 				TargetColor targetColor = libraryTargets[t].TargetColor;
 				foreach (ColorData colorData in targetColor.ColorDataList)
 				{
+					if (colorData != (targetColor.ColorDataFor(measCond) ?? targetColor.ColorDataList[0]))
+					{
+						continue;
+					}
 					if (colorData.IsReflsAvailable())
 					{
 						samples.Add(new CxfSample(targetColor.ColorName, colorData.GetRefls(),

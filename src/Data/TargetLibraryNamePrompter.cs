@@ -43,6 +43,7 @@ namespace TargetLibrary.Data
          {
             _view.TopMost = true;
             _view.ShowDialog(_owner);
+            _view.Dispose();
          };
          ((Form)_owner).Invoke(action);
          // Invoke is synchronous, so the modal dialog has already closed and DialogResult is final

@@ -129,7 +129,8 @@ namespace TargetLibrary.Data
 			Assert.AreEqual(0.528274, ((TargetInk)targets[4]).GetTintTarTol(50, EAttributeType.NeutralDensity, M1).Target, 1e-6);
 			var grayBalance = ((TargetGrayBalance)targets[6]).GetGrayBalanceNeutralDensityTarTol(M1);
 			Assert.AreEqual(0.537107, grayBalance.Target, 1e-6);
-			Assert.AreEqual(0.052122, grayBalance.ControlTolerance, 1e-6);
+			// The default gray balance carries a neutral-density aim, so its tolerance is half the density span of L* -dl..+dl.
+			Assert.AreEqual(0.053208, grayBalance.ControlTolerance, 1e-6);
 		}
 	}
 }

@@ -60,7 +60,7 @@ namespace TargetLibrary.Import
         {
             // Upper-casing makes matching case-insensitive, so "spectral" maps to DS_Spectral. A
             // null argument throws NullReferenceException before the switch runs.
-            densityStatus = densityStatus.ToUpper();
+            densityStatus = densityStatus.ToUpperInvariant();
             switch (densityStatus)
             {
                 case "A":

@@ -28,12 +28,8 @@ namespace TarTolEditor.View
         private readonly IDictionary<ListBoxItem, Target> _chosenTargets =
             new Dictionary<ListBoxItem, Target>();
 
-        /// <summary>
-        /// Keyed by ColorName, so two targets with the same color name make Add throw when both are
-        /// moved down.
-        /// </summary>
-        private readonly IDictionary<string, ListBoxItem> _disabledTargets =
-            new Dictionary<string, ListBoxItem>();
+        private readonly IDictionary<Target, ListBoxItem> _disabledTargets =
+            new Dictionary<Target, ListBoxItem>();
 
         public FrmTargetChooser(List<Target> targets)
         {
@@ -97,7 +93,7 @@ namespace TarTolEditor.View
                 }
 
                 item.Enabled = false;
-                _disabledTargets.Add(target.TargetColor.ColorName, item);
+                _disabledTargets.Add(target, item);
 
                 // Create new chosen target item
                 var chosenItem = new ListBoxItem(target.TargetColor);
@@ -124,14 +120,14 @@ namespace TarTolEditor.View
                 _chosenTargets.Remove(item);
 
                 // Re-enable from available list
-                var availableItem = _disabledTargets[target.TargetColor.ColorName];
+                var availableItem = _disabledTargets[target];
                 if (availableItem == null)
                 {
                     return;
                 }
 
                 availableItem.Enabled = true;
-                _disabledTargets.Remove(target.TargetColor.ColorName);
+                _disabledTargets.Remove(target);
                 _lstBoxAvailable.Refresh();
             });
         }
@@ -157,7 +153,7 @@ namespace TarTolEditor.View
                     var target = _availableTargets[item];
                     if (target != null)
                     {
-                        _disabledTargets.Add(target.TargetColor.ColorName, item);
+                        _disabledTargets.Add(target, item);
                     }
 
                     // Create new chosen item
