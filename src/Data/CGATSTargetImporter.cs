@@ -172,12 +172,12 @@ namespace TargetLibrary.Data
         private Target Create2ColorOverprint(string targetLibraryName, string name1Str, string name2Str, EnumOverprintType type)
         {
             var cLab = _parser.GetInkLab(InkNumberForName("C")-1);
-            var m1 = GetMeasCondition();
-            var c1ColorData = new ColorData(cLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, m1);
+            var measCondition = GetMeasCondition();
+            var c1ColorData = new ColorData(cLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, measCondition);
             var mLab = _parser.GetInkLab(InkNumberForName("M") - 1);
-            var c2ColorData = new ColorData(mLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, m1);
+            var c2ColorData = new ColorData(mLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, measCondition);
             var yLab = _parser.GetInkLab(InkNumberForName("Y") - 1);
-            var c3ColorData = new ColorData(yLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, m1);
+            var c3ColorData = new ColorData(yLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, measCondition);
 
             var templateColorGroup = new TemplateColorGroup { Name = targetLibraryName };
             ColorData colorData = null, colorData2 = null;
@@ -197,7 +197,7 @@ namespace TargetLibrary.Data
                     break;
             }
             var targetColor = TargetColor.CreateOverprint(templateColorGroup, name1Str, templateColorGroup, 0, null, new List<ColorData>() { colorData }, name2Str, templateColorGroup, 0, null, new List<ColorData>() { colorData2 });
-            var target = _defaultTargetGenerator.GenerateDefaultTargetOverprintForTargetColor((TargetColor)targetColor);
+            var target = _defaultTargetGenerator.GenerateDefaultTargetOverprintForTargetColor(targetColor);
 
             var labCoord = GetLabFor2ColorOverprint(type);
             // The lookup returns a default all-zero Lab when the file has no such patch. In that
@@ -207,21 +207,21 @@ namespace TargetLibrary.Data
                 return null;
             }
 
-            var tarTolData = target.GetOverprintLTarTol(m1);
-            var newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.L, m1);
-            target.SetTarTolData(targetColor, EAttributeType.Lstar, m1, newTarTolData);
+            var tarTolData = target.GetOverprintLTarTol(measCondition);
+            var newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.L, measCondition);
+            target.SetTarTolData(targetColor, EAttributeType.Lstar, measCondition, newTarTolData);
 
-            tarTolData = target.GetOverprintATarTol(m1);
-            newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.a, m1);
-            target.SetTarTolData(targetColor, EAttributeType.Astar, m1, newTarTolData);
+            tarTolData = target.GetOverprintATarTol(measCondition);
+            newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.a, measCondition);
+            target.SetTarTolData(targetColor, EAttributeType.Astar, measCondition, newTarTolData);
 
-            tarTolData = target.GetOverprintBTarTol(m1);
-            newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.b, m1);
-            target.SetTarTolData(targetColor, EAttributeType.Bstar, m1, newTarTolData);
+            tarTolData = target.GetOverprintBTarTol(measCondition);
+            newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.b, measCondition);
+            target.SetTarTolData(targetColor, EAttributeType.Bstar, measCondition, newTarTolData);
             
             if (_isG7Targets)
             {
-                if (target.HasOverprintTarTol(EAttributeType.deltaE, m1) == true)
+                if (target.HasOverprintTarTol(EAttributeType.deltaE, measCondition))
                 {
                     // The built-in G7 tolerance file is selected before reading. Otherwise a
                     // custom file chosen elsewhere would supply these values.
@@ -229,8 +229,8 @@ namespace TargetLibrary.Data
                     var de = ATSIIAppsHelper.GetG7TolerancesIniFile().GetTwoColorOverprintsDE();
                     // For delta E the target value is 0, and the action limit is half the control
                     // limit. For example, a control limit of 4 gives an action limit of 2.
-                    newTarTolData = new TarTolData(de * 0.5, de, 0.0, m1);
-                    target.SetTarTolData(targetColor, EAttributeType.deltaE, m1, newTarTolData);
+                    newTarTolData = new TarTolData(de * 0.5, de, 0.0, measCondition);
+                    target.SetTarTolData(targetColor, EAttributeType.deltaE, measCondition, newTarTolData);
                 }
             }
             
@@ -240,12 +240,12 @@ namespace TargetLibrary.Data
         private Target3ColorOverprint Create3ColorOverprint(string targetLibraryName, string cyanStr, string magentaStr, string yellowStr)
         {
             var cLab = _parser.GetInkLab(InkNumberForName("C")-1);
-            var m1 = GetMeasCondition();
-            var c1ColorData = new ColorData(cLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, m1);
+            var measCondition = GetMeasCondition();
+            var c1ColorData = new ColorData(cLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, measCondition);
             var mLab = _parser.GetInkLab(InkNumberForName("M") - 1);
-            var c2ColorData = new ColorData(mLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, m1);
+            var c2ColorData = new ColorData(mLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, measCondition);
             var yLab = _parser.GetInkLab(InkNumberForName("Y") - 1);
-            var c3ColorData = new ColorData(yLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, m1);
+            var c3ColorData = new ColorData(yLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, measCondition);
 
             var libraryColorGroup = new TemplateColorGroup { Name = targetLibraryName };
             var targetColor = TargetColor.Create3ColorOverprint(libraryColorGroup, cyanStr, libraryColorGroup, 0, null, 
@@ -263,17 +263,17 @@ namespace TargetLibrary.Data
             {
                 return null;
             }
-            var tarTolData = target.GetThreeColorOverprintLTarTol(m1);
-            var newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.L, m1);
-            target.SetTarTolData(targetColor, EAttributeType.Lstar, m1, newTarTolData);
+            var tarTolData = target.GetThreeColorOverprintLTarTol(measCondition);
+            var newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.L, measCondition);
+            target.SetTarTolData(targetColor, EAttributeType.Lstar, measCondition, newTarTolData);
 
-            tarTolData = target.GetThreeColorOverprintATarTol(m1);
-            newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.a, m1);
-            target.SetTarTolData(targetColor, EAttributeType.Astar, m1, newTarTolData);
+            tarTolData = target.GetThreeColorOverprintATarTol(measCondition);
+            newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.a, measCondition);
+            target.SetTarTolData(targetColor, EAttributeType.Astar, measCondition, newTarTolData);
 
-            tarTolData = target.GetThreeColorOverprintBTarTol(m1);
-            newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.b, m1);
-            target.SetTarTolData(targetColor, EAttributeType.Bstar, m1, newTarTolData);
+            tarTolData = target.GetThreeColorOverprintBTarTol(measCondition);
+            newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.b, measCondition);
+            target.SetTarTolData(targetColor, EAttributeType.Bstar, measCondition, newTarTolData);
 
             return target;
         }
@@ -286,12 +286,12 @@ namespace TargetLibrary.Data
             string cyanStr, string magentaStr, string yellowStr, int pct1, int pct2, int pct3)
         {
             var cLab = _parser.GetInkLab(InkNumberForName("C")-1);
-            var m1 = GetMeasCondition();
-            var c1ColorData = new ColorData(cLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, m1);
+            var measCondition = GetMeasCondition();
+            var c1ColorData = new ColorData(cLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, measCondition);
             var mLab = _parser.GetInkLab(InkNumberForName("M") - 1);
-            var c2ColorData = new ColorData(mLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, m1);
+            var c2ColorData = new ColorData(mLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, measCondition);
             var yLab = _parser.GetInkLab(InkNumberForName("Y") - 1);
-            var c3ColorData = new ColorData(yLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, m1);
+            var c3ColorData = new ColorData(yLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, measCondition);
 
             var libraryColorGroup = new TemplateColorGroup { Name = targetLibraryName };
             var targetColor = TargetColor.CreateGrayBalance(libraryColorGroup, cyanStr, libraryColorGroup, 0, null, new List<ColorData>() { c1ColorData }, pct1,
@@ -305,27 +305,27 @@ namespace TargetLibrary.Data
             {
                 return null;
             }
-            var tarTolData = target.GetGrayBalanceLTarTol(m1);
-            var newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.L, m1);
-            target.SetTarTolData(targetColor, EAttributeType.Lstar, m1, newTarTolData);
+            var tarTolData = target.GetGrayBalanceLTarTol(measCondition);
+            var newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.L, measCondition);
+            target.SetTarTolData(targetColor, EAttributeType.Lstar, measCondition, newTarTolData);
 
-            tarTolData = target.GetGrayBalanceATarTol(m1);
-            newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.a, m1);
-            target.SetTarTolData(targetColor, EAttributeType.Astar, m1, newTarTolData);
+            tarTolData = target.GetGrayBalanceATarTol(measCondition);
+            newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.a, measCondition);
+            target.SetTarTolData(targetColor, EAttributeType.Astar, measCondition, newTarTolData);
 
-            tarTolData = target.GetGrayBalanceBTarTol(m1);
-            newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.b, m1);
-            target.SetTarTolData(targetColor, EAttributeType.Bstar, m1, newTarTolData);
+            tarTolData = target.GetGrayBalanceBTarTol(measCondition);
+            newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.b, measCondition);
+            target.SetTarTolData(targetColor, EAttributeType.Bstar, measCondition, newTarTolData);
 
             if (_isG7Targets)
             {
-                if (target.HasGrayBalanceTarTol(EAttributeType.NeutralDensity, m1) == true)
+                if (target.HasGrayBalanceTarTol(EAttributeType.NeutralDensity, measCondition))
                 {
                     var dynamicG7 = new DynamicG7();
                     var substrateLab = _parser.GetSubstrateLab();
-                    var substrateND = dynamicG7.GetTargetNDFromTargetLValue(substrateLab.L, labCoord.L);
+                    var targetND = dynamicG7.GetTargetNDFromTargetLValue(substrateLab.L, labCoord.L);
                                          
-                    tarTolData = target.GetGrayBalanceNeutralDensityTarTol(m1);
+                    tarTolData = target.GetGrayBalanceNeutralDensityTarTol(measCondition);
                     ATSIIAppsHelper.GetG7TolerancesIniFile().SetUseCustomIniFile(false);
                     double cmygb_max_dl = ATSIIAppsHelper.GetG7TolerancesIniFile().GetCMYGraybalanceWeightedDeltaLMaxDE();
 
@@ -338,8 +338,8 @@ namespace TargetLibrary.Data
 
                     // The target density is the one derived from the patch L* against the paper
                     // L*. The action tolerance is half the control tolerance.
-                    newTarTolData = new TarTolData(nd_tolerance * 0.5, nd_tolerance, substrateND, m1);
-                    target.SetTarTolData(targetColor, EAttributeType.NeutralDensity, m1, newTarTolData);
+                    newTarTolData = new TarTolData(nd_tolerance * 0.5, nd_tolerance, targetND, measCondition);
+                    target.SetTarTolData(targetColor, EAttributeType.NeutralDensity, measCondition, newTarTolData);
                 }
                 else
                 {
@@ -349,27 +349,27 @@ namespace TargetLibrary.Data
 
                     var dynamicG7 = new DynamicG7();
                     var substrateLab = _parser.GetSubstrateLab();
-                    var substrateND = dynamicG7.GetTargetNDFromTargetLValue(substrateLab.L, labCoord.L);
+                    var targetND = dynamicG7.GetTargetNDFromTargetLValue(substrateLab.L, labCoord.L);
 
-                    tarTolData = target.GetGrayBalanceNeutralDensityTarTol(m1);
+                    tarTolData = target.GetGrayBalanceNeutralDensityTarTol(measCondition);
 
                     ATSIIAppsHelper.GetG7TolerancesIniFile().SetUseCustomIniFile(false);
                     double cmygb_max_dl = ATSIIAppsHelper.GetG7TolerancesIniFile().GetCMYGraybalanceWeightedDeltaLMaxDE();
                     if (target.TargetColor.SupportsTintPercent1)
                     {
-                        // Widens the allowed L* spread for darker gray patches. The expression
-                        // reduces to dl * (1 + max((TintPercent1 - 50) / 50 * 0.75, 0)). At 50% or
+                        // Widens the allowed L* spread for darker gray patches: dl becomes
+                        // dl * (1 + max((TintPercent1 - 50) / 50 * 0.75, 0)). At 50% or
                         // below the factor is 0, so dl is unchanged. At 70% it is 20/50*0.75 =
                         // 0.3, so dl grows by 30%. At 100% it reaches 0.75, so dl is multiplied by
                         // 1.75.
-                        cmygb_max_dl += cmygb_max_dl * (1.0 - (1.0 - Math.Max((target.TargetColor.TintPercent1 - 50) / 50.0 * 0.75, 0.0)));
+                        cmygb_max_dl += cmygb_max_dl * Math.Max((target.TargetColor.TintPercent1 - 50) / 50.0 * 0.75, 0.0);
                     }
 
                     var substrateMaxDiff = labCoord.L  + cmygb_max_dl;
                     // This side uses only L+dl, measured against the target density. Abs keeps the
                     // tolerance positive whatever direction the conversion goes.
-                    substrateMaxDiff = Math.Abs(dynamicG7.GetTargetNDFromTargetLValue(substrateLab.L, substrateMaxDiff) - substrateND);
-                    newTarTolData = new TarTolData(substrateMaxDiff * 0.5, substrateMaxDiff, substrateND, m1);
+                    substrateMaxDiff = Math.Abs(dynamicG7.GetTargetNDFromTargetLValue(substrateLab.L, substrateMaxDiff) - targetND);
+                    newTarTolData = new TarTolData(substrateMaxDiff * 0.5, substrateMaxDiff, targetND, measCondition);
                     target.GrayBalanceNeutralDensityTarTol.Add(newTarTolData);
                 }
             }
@@ -451,41 +451,41 @@ namespace TargetLibrary.Data
         {
             var substrateLab = _parser.GetSubstrateLab();
             var substrateRefl = _parser.GetSubstrateRefls();
-            var m1 = GetMeasCondition();
+            var measCondition = GetMeasCondition();
             ColorData colorData;
             // Spectral reflectance is preferred when the file has it. Lab is used otherwise.
             if (substrateRefl != null)
             {
-                colorData = new ColorData(substrateRefl, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, m1);
+                colorData = new ColorData(substrateRefl, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, measCondition);
             }
             else
             {
-                colorData = new ColorData(substrateLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, m1);
+                colorData = new ColorData(substrateLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, measCondition);
             }
             var templateColorGroup = new TemplateColorGroup { Name = targetLibraryName };
             var targetColor = TargetColor.CreatePaper(colorName, templateColorGroup, 0, null, new List<ColorData>() { colorData }, densityResponse);
-            var target = _defaultTargetGenerator.GenerateDefaultTargetPaperForTargetColor((TargetColor)targetColor);
+            var target = _defaultTargetGenerator.GenerateDefaultTargetPaperForTargetColor(targetColor);
 
-            var tarTolData = target.GetPaperLTarTol(m1);
-            var newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, substrateLab.L, m1);
-            target.SetTarTolData(targetColor, EAttributeType.Lstar, m1, newTarTolData);
+            var tarTolData = target.GetPaperLTarTol(measCondition);
+            var newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, substrateLab.L, measCondition);
+            target.SetTarTolData(targetColor, EAttributeType.Lstar, measCondition, newTarTolData);
 
-            tarTolData = target.GetPaperATarTol(m1);
-            newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, substrateLab.a, m1);
-            target.SetTarTolData(targetColor, EAttributeType.Astar, m1, newTarTolData);
+            tarTolData = target.GetPaperATarTol(measCondition);
+            newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, substrateLab.a, measCondition);
+            target.SetTarTolData(targetColor, EAttributeType.Astar, measCondition, newTarTolData);
 
-            tarTolData = target.GetPaperBTarTol(m1);
-            newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, substrateLab.b, m1);
-            target.SetTarTolData(targetColor, EAttributeType.Bstar, m1, newTarTolData);
+            tarTolData = target.GetPaperBTarTol(measCondition);
+            newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, substrateLab.b, measCondition);
+            target.SetTarTolData(targetColor, EAttributeType.Bstar, measCondition, newTarTolData);
 
             if (_isG7Targets)
             {
-                if (target.HasPaperTarTol(EAttributeType.deltaE, m1) == true)
+                if (target.HasPaperTarTol(EAttributeType.deltaE, measCondition))
                 {
                     ATSIIAppsHelper.GetG7TolerancesIniFile().SetUseCustomIniFile(false);
                     var substrate_de = ATSIIAppsHelper.GetG7TolerancesIniFile().GetPaperDE();
-                    newTarTolData = new TarTolData(substrate_de * 0.5, substrate_de, 0.0, m1);
-                    target.SetTarTolData(targetColor, EAttributeType.deltaE, m1, newTarTolData);
+                    newTarTolData = new TarTolData(substrate_de * 0.5, substrate_de, 0.0, measCondition);
+                    target.SetTarTolData(targetColor, EAttributeType.deltaE, measCondition, newTarTolData);
                 }
             }
 
@@ -497,17 +497,17 @@ namespace TargetLibrary.Data
             var inkLab = _parser.GetInkLab(InkNumberForName(cgatsName) - 1);
             var inkRefl = _parser.GetInkRefls(InkNumberForName(cgatsName) - 1);
             var paperLab = _parser.GetSubstrateLab();
-            var m1 = GetMeasCondition();
+            var measCondition = GetMeasCondition();
             
             ColorData colorData;
             // As with paper, measured reflectance is preferred over Lab for the solid.
             if (inkRefl != null)
             {
-                colorData = new ColorData(inkRefl, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, m1);
+                colorData = new ColorData(inkRefl, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, measCondition);
             }
             else
             {
-                colorData = new ColorData(inkLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, m1);
+                colorData = new ColorData(inkLab, ATSIIConstants.EILLUM, ATSIIConstants.EDENSITYSTATUS, ECalSpaceType.CGATS5OnLab, measCondition);
             }
 
             var templateColorGroup = new TemplateColorGroup { Name = targetLibraryName };
@@ -516,15 +516,15 @@ namespace TargetLibrary.Data
 
             // The standard type is set before the defaults are generated, so the generator can
             // produce G7-specific tolerances.
-            if (_isG7Targets == true)
+            if (_isG7Targets)
             {
                 targetColor.StandardType = EStandardType.G7;
             }
             var target = _defaultTargetGenerator.GenerateDefaultTargetInkForTargetColor(targetColor);
 
-            if (_isG7Targets == true)
+            if (_isG7Targets)
             {
-                if (target.HasSolidTarTol(EAttributeType.deltaE, m1) == true)
+                if (target.HasSolidTarTol(EAttributeType.deltaE, measCondition))
                 {
                     ATSIIAppsHelper.GetG7TolerancesIniFile().SetUseCustomIniFile(false);
                     double de = 0.0;
@@ -544,8 +544,8 @@ namespace TargetLibrary.Data
                     {
                         de = ATSIIAppsHelper.GetG7TolerancesIniFile().GetBlackSolidDE();
                     }
-                    var newTarTolData = new TarTolData(de * 0.5, de, 0.0, m1);
-                    target.SetTarTolData(targetColor, EAttributeType.deltaE, m1, newTarTolData);
+                    var newTarTolData = new TarTolData(de * 0.5, de, 0.0, measCondition);
+                    target.SetTarTolData(targetColor, EAttributeType.deltaE, measCondition, newTarTolData);
                 }
             }
 
@@ -559,21 +559,21 @@ namespace TargetLibrary.Data
                 {
                     continue;
                 }
-                var tarTolData = target.GetTintTarTol(tintPercent, EAttributeType.Lstar, m1);
-                var newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.L, m1);
+                var tarTolData = target.GetTintTarTol(tintPercent, EAttributeType.Lstar, measCondition);
+                var newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.L, measCondition);
                 target.SetTintLTarTol(tintPercent, new List<TarTolData>() { newTarTolData });
 
-                tarTolData = target.GetTintTarTol(tintPercent, EAttributeType.Astar, m1);
-                newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.a, m1);
+                tarTolData = target.GetTintTarTol(tintPercent, EAttributeType.Astar, measCondition);
+                newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.a, measCondition);
                 target.SetTintATarTol(tintPercent, new List<TarTolData>() { newTarTolData });
 
-                tarTolData = target.GetTintTarTol(tintPercent, EAttributeType.Bstar, m1);
-                newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.b, m1);
+                tarTolData = target.GetTintTarTol(tintPercent, EAttributeType.Bstar, measCondition);
+                newTarTolData = new TarTolData(tarTolData.ActionTolerance, tarTolData.ControlTolerance, labCoord.b, measCondition);
                 target.SetTintBTarTol(tintPercent, new List<TarTolData>() { newTarTolData });
 
-                if (_isG7Targets == true)
+                if (_isG7Targets)
                 {
-                    if (target.HasTintTarTol(tintPercent, EAttributeType.deltaE, m1) == true)
+                    if (target.HasTintTarTol(tintPercent, EAttributeType.deltaE, measCondition))
                     {
                         ATSIIAppsHelper.GetG7TolerancesIniFile().SetUseCustomIniFile(false);
                         double de = 0.0;
@@ -593,17 +593,17 @@ namespace TargetLibrary.Data
                         {
                             de = ATSIIAppsHelper.GetG7TolerancesIniFile().GetBlackSolidDE();
                         }
-                        newTarTolData = new TarTolData(de * 0.5, de, 0.0, m1);
-                        target.SetTintTarTol(tintPercent, EAttributeType.deltaE, m1, newTarTolData);
+                        newTarTolData = new TarTolData(de * 0.5, de, 0.0, measCondition);
+                        target.SetTintTarTol(tintPercent, EAttributeType.deltaE, measCondition, newTarTolData);
                     }
 
-                    if (target.HasTintTarTol(tintPercent, EAttributeType.NeutralDensity, m1) == true)
+                    if (target.HasTintTarTol(tintPercent, EAttributeType.NeutralDensity, measCondition))
                     {
                         // Only black tints get a neutral-density target computed here.
                         if (targetColor.DensityResponse == EDensityResponse.None)
                         {
                             var dynamicG7 = new DynamicG7();
-                            var substrateND = dynamicG7.GetTargetNDFromTargetLValue(paperLab.L, labCoord.L);
+                            var targetND = dynamicG7.GetTargetNDFromTargetLValue(paperLab.L, labCoord.L);
 
                             ATSIIAppsHelper.GetG7TolerancesIniFile().SetUseCustomIniFile(false);
                             double k_graybalance_max_dl = ATSIIAppsHelper.GetG7TolerancesIniFile().GetKGraybalanceWeightedDeltaLMaxDE();
@@ -614,8 +614,8 @@ namespace TargetLibrary.Data
                             // balance, but with the K-specific L* limit.
                             var nd_tolerance = (nd_limit_minus - nd_limit_plus) / 2;
 
-                            tarTolData = target.GetTintTarTol(tintPercent, EAttributeType.NeutralDensity, m1);
-                            newTarTolData = new TarTolData(nd_tolerance * 0.5, nd_tolerance, substrateND, m1);
+                            tarTolData = target.GetTintTarTol(tintPercent, EAttributeType.NeutralDensity, measCondition);
+                            newTarTolData = new TarTolData(nd_tolerance * 0.5, nd_tolerance, targetND, measCondition);
                             target.SetTintNeutralDensityTarTol(tintPercent, new List<TarTolData>() { newTarTolData });
                         }
                     }
