@@ -70,19 +70,19 @@ namespace TargetLibrary.Data
         {
             libraryName = GetDefaultLibraryName(fileName);
 
-            var targetGroup = GetCxfTargetGroups(fileName, libraryName);
+            var targetGroups = GetCxfTargetGroups(fileName, libraryName);
 
             var targetList = new List<Target>();
 
             // Targets from every group are flattened into one list, so group boundaries beyond the
             // first name are lost.
-            for (int i = 0; i < targetGroup.Length; i++)
+            for (int i = 0; i < targetGroups.Length; i++)
             {
                 if (i == 0)
                 {
-                    libraryName = targetGroup[i].GroupName;
+                    libraryName = targetGroups[i].GroupName;
                 }
-                targetList.AddRange(targetGroup[i].Targets);
+                targetList.AddRange(targetGroups[i].Targets);
             }
 
             return targetList;
@@ -104,22 +104,22 @@ namespace TargetLibrary.Data
             {
                 return GetCxf3ExactTargets(fileName, targetLibrary);
             }
-            var cxf3Target = GetCxf3Targets(fileName, targetLibrary);
-            if (cxf3Target.Length != 0)
+            var cxf3Groups = GetCxf3Targets(fileName, targetLibrary);
+            if (cxf3Groups.Length != 0)
             {
-                return cxf3Target;
+                return cxf3Groups;
             }
 
-            var cxf2Target = GetCxf2Targets(fileName, targetLibrary);
-            if (cxf2Target.Length != 0)
+            var cxf2Groups = GetCxf2Targets(fileName, targetLibrary);
+            if (cxf2Groups.Length != 0)
             {
-                return cxf2Target;
+                return cxf2Groups;
             }
 
-            var cxf1Target = GetCxf1Targets(fileName, targetLibrary);
-            if (cxf1Target.Length != 0)
+            var cxf1Groups = GetCxf1Targets(fileName, targetLibrary);
+            if (cxf1Groups.Length != 0)
             {
-                return cxf1Target;
+                return cxf1Groups;
             }
 
             return new TargetGroup[0];

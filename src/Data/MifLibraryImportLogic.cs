@@ -60,7 +60,7 @@ namespace TargetLibrary.Data
             // The reader detects encoding from any byte order mark and is closed in finally even
             // if parsing or prompting throws.
             StreamReader streamReader = new StreamReader(fileName, true);
-            var targetColors = new System.Collections.ArrayList();
+            var targets = new List<Target>();
             try
             {
                 // Reset so the unknown-standard prompt starts fresh for this file.
@@ -83,7 +83,7 @@ namespace TargetLibrary.Data
                         }
                     }
                     var colorGroup = new TemplateColorGroup() { Name = libraryName };
-                    targetColors.Add(_defaultTargetGenerator.GenerateDefaultTargetInkForTargetColor(
+                    targets.Add(_defaultTargetGenerator.GenerateDefaultTargetInkForTargetColor(
                         TargetColor.CreateSolid(mifRecord.GetStandardName(), colorGroup, 0, null,
                         new List<ColorData>() {
                             new ColorData(mifRecord.GetMeasurement(), _eIllumObs, _eDensityStatus, mifRecord.CalSpaceType)
@@ -98,8 +98,7 @@ namespace TargetLibrary.Data
             {
                 streamReader.Close();
             }
-            // Every element added is a generated Target, so the cast to Target[] holds.
-            return new List<Target>((Target[])targetColors.ToArray(typeof(Target)));
+            return targets;
         }
 
         public void ValidateAndStoreTargets(string targetLibraryName, List<Target> targets)

@@ -645,10 +645,10 @@ namespace TargetLibrary.Data
 		{
 			ResourceBundle resourceBundle = ResourceBundleTargetLibrary.GetResourceBundleTargetLibrary();
 			return resourceBundle.GetString("Target Tolerance Library files") + " (*.ttl)|*.ttl"
-		           + ((bForImport && m_configurationSettings.IsMIFEnabled()) ? ("|" + resourceBundle.GetString("Mif Files") + string.Format(" (*{0})|*{0}", ".mif")) : string.Empty)
+		           + ((bForImport && m_configurationSettings.IsMIFEnabled()) ? ("|" + resourceBundle.GetString("Mif Files") + string.Format(" (*{0})|*{0}", MifLibraryImportLogic.MifExtension)) : string.Empty)
 		           + "|" + (bForImport
 		                    	? resourceBundle.GetString("CxF, CxF2 and CxF3 Files")
-		                    	: resourceBundle.GetString("CxF3 Files")) + string.Format(" (*{0})|*{0}", ".cxf")
+		                    	: resourceBundle.GetString("CxF3 Files")) + string.Format(" (*{0})|*{0}", CxfLibraryImportLogic.CxfExtension)
 		           + (bForImport ? "|" + resourceBundle.GetString("CGATS Files") + string.Format(" (*{0})|*{0}", ".txt") : string.Empty);
 		}
 

@@ -30,8 +30,6 @@ namespace TargetLibrary.Data
 
       protected override void SetupImpl()
       {
-         var importSupportModelMock = Mocks.CreateMock<ILibraryImportSupportModel>();
-         var targetEditLogicMock = Mocks.CreateMock<TargetImportLogic>();
          _defaultTargetGeneratorMock = Mocks.CreateMock<DefaultTargetGenerator>();
          _cxf1ParserMock = Mocks.CreateMock<CxfParser>();
          _cxf2PaletteBuilderMock = Mocks.CreateMock<AlraLio.Utility.CxF2.ICxfPaletteBuilder>();

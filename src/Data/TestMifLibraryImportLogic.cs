@@ -18,18 +18,18 @@ namespace TargetLibrary.Data
 		private DefaultTargetGenerator _defaultTargetGeneratorMock;
 		private IMifAndCxfTargetValidator _mifAndCxfTargetValidatorMock;
 		private MifLibraryImportLogic _mifLibraryImportLogic;
-		private IPromptForUnknownCalStandard _promptForUknownStandardMock;
+		private IPromptForUnknownCalStandard _promptForUnknownStandardMock;
 
 		protected override void SetupImpl()
 		{
 			_defaultTargetGeneratorMock = Mocks.CreateMock<DefaultTargetGenerator>();
 			_mifAndCxfTargetValidatorMock = Mocks.CreateMock<IMifAndCxfTargetValidator>();
-			_promptForUknownStandardMock = Mocks.CreateMock<IPromptForUnknownCalStandard>();
+			_promptForUnknownStandardMock = Mocks.CreateMock<IPromptForUnknownCalStandard>();
 			// Default illuminant/observer and density status are passed as fixed values; the
 			// string tests do not depend on them.
 			_mifLibraryImportLogic = new MifLibraryImportLogic(_defaultTargetGeneratorMock,
 			                                                   _mifAndCxfTargetValidatorMock, EIllumObs.DE50CIE2,
-			                                                   EDensityStatus.StatusE, _promptForUknownStandardMock);
+			                                                   EDensityStatus.StatusE, _promptForUnknownStandardMock);
 		}
 
 		[Test]

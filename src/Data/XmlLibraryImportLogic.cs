@@ -26,7 +26,7 @@ namespace TargetLibrary.Data
 		/// Sentinel meaning "calibration space unknown", both from the target and as the prompt's
 		/// cancel answer.
 		/// </summary>
-		private const ECalSpaceType UnknownCalSpaceType = (ECalSpaceType)(-1);
+		private const ECalSpaceType UnknownCalSpaceType = ECalSpaceType.UNKNOWN;
 
 		public XmlLibraryImportLogic(ITargetSerializer<Target[], ATSIICore.LegacyImport.Target[]> targetsSerializer,
 		                             ILibraryImportSupportModel libraryImportSupportModel,
