@@ -104,8 +104,7 @@ namespace TargetLibrary.Import
       // The lookup key is the color name followed by the tint, for example "X" at 40 gives
       // "X_40%".
       var xmlRef = string.Format("{0}_{1}%", colorName, tintPercentage);
-      var tol = Cxf3ExactUtils.GetTVIToleranceFromCustomResourcesFor(xmlRef, customResources);
-      return tol;
+      return Cxf3ExactUtils.GetTVIToleranceFromCustomResourcesFor(xmlRef, customResources);
     }
 
     private static void SetDeltaEToleranceIfAvailable(XElement customResources, TargetInk targetInk)
@@ -231,15 +230,15 @@ namespace TargetLibrary.Import
             continue;
           }
 
-          var next = GetNextLowest(targetOrderedTvis.Keys.ToList(), tintPercentage);
-          var nexth = GetNextHighest(targetOrderedTvis.Keys.ToList(), tintPercentage);
+          var lowerTint = GetNextLowest(targetOrderedTvis.Keys.ToList(), tintPercentage);
+          var higherTint = GetNextHighest(targetOrderedTvis.Keys.ToList(), tintPercentage);
           // Linear interpolation between the nearest known neighbours. For example, with known
           // targets 0→0, 50→68 and 100→100, tint 25 gives (68 - 0) * (25 - 0) / (50 - 0) + 0 = 34.
           // The math runs in double because the first factor is a double.
-          var newtvi = (targetOrderedTvis[nexth] - targetOrderedTvis[next]) * (tintPercentage - next) / (nexth - next) + targetOrderedTvis[next];
-          var newtardat = targetInk.GetTintTarTol(tintPercentage, EAttributeType.ColorBarTVI, mc);
-          newtardat.Target = newtvi;
-          targetInk.SetTintTarTol(tintPercentage, EAttributeType.ColorBarTVI, mc, newtardat);
+          var interpolatedTvi = (targetOrderedTvis[higherTint] - targetOrderedTvis[lowerTint]) * (tintPercentage - lowerTint) / (higherTint - lowerTint) + targetOrderedTvis[lowerTint];
+          var tintTarTol = targetInk.GetTintTarTol(tintPercentage, EAttributeType.ColorBarTVI, mc);
+          tintTarTol.Target = interpolatedTvi;
+          targetInk.SetTintTarTol(tintPercentage, EAttributeType.ColorBarTVI, mc, tintTarTol);
         }
       }
     }
@@ -254,8 +253,7 @@ namespace TargetLibrary.Import
       allTints.Reverse();
       // Sorted descending, so the first tint below the requested one is the nearest lower key. The
       // 0 anchor is always present, so a lower key is always found.
-      var next = allTints.FirstOrDefault(tint => tint < tintPercentage);
-      return next;
+      return allTints.FirstOrDefault(tint => tint < tintPercentage);
     }
 
     private static int GetNextHighest(List<int> allTints, int tintPercentage)
@@ -474,8 +472,7 @@ namespace TargetLibrary.Import
       var colorName = colorObject.Name;
       var densityResponse = DetermineDensityResponse(colordata[0], patchType);
 
-      var tc = new TargetColor(colordata, null, null, null, cg, colorName, patchType, densityResponse, -1, -1, -1);
-      return tc;
+      return new TargetColor(colordata, null, null, null, cg, colorName, patchType, densityResponse, -1, -1, -1);
     }
 
     private EDensityResponse DetermineDensityResponse(ColorData cd, EPatchType patchType)
@@ -571,10 +568,10 @@ namespace TargetLibrary.Import
 
     private static double[] GetColorObjectRefls(ColorValues colorValues)
     {
-      var refls = Cxf3ExactUtils.ReflSpecFromColorValues(colorValues);
-      if (refls != null)
+      var reflSpec = Cxf3ExactUtils.ReflSpecFromColorValues(colorValues);
+      if (reflSpec != null)
       {
-        return Cxf3ExactUtils.ReflsFromReflectanceSpectrum(refls);
+        return Cxf3ExactUtils.ReflsFromReflectanceSpectrum(reflSpec);
       }
 
       return null;

@@ -155,10 +155,7 @@ namespace TargetLibrary.Import
         public static ColorStructs.CIELABCOORD LabFromColorValues(this ColorValues colorValues)
         {
             ColorCIELab lab = ColorCIELabFromColorValues(colorValues);
-            double l = lab.L;
-            double a = lab.A;
-            double b = lab.B;
-            return new ColorStructs.CIELABCOORD(l, a, b);
+            return new ColorStructs.CIELABCOORD(lab.L, lab.A, lab.B);
         }
 
         public static string GetColorSpecID(Object colorObject)
@@ -262,10 +259,10 @@ namespace TargetLibrary.Import
 
         public static int GetGrayBalancePercentage(Object colorObject)
         {
-            string conversionPercentageAsString = GetPatchSettingsTagCollectionTagValue(colorObject, "Real Graybalance Percentage");
+            string percentageAsString = GetPatchSettingsTagCollectionTagValue(colorObject, "Real Graybalance Percentage");
             // int.Parse uses the current culture and throws on a non-integer value. A missing tag
             // reaches this call as "Solid" and throws FormatException.
-            return int.Parse(conversionPercentageAsString);
+            return int.Parse(percentageAsString);
         }
 
         public static XElement GetCustomResourcesXMLElement(string filePath)
