@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using AlraLio.UI.Scalable.Control;
 using AlraLio.UI.TigerStudio;

@@ -63,17 +63,17 @@ namespace TargetLibrary
 
         private void FixJapaneseLayout()
         {
-            ( ( Form )this ).Size = new System.Drawing.Size( 696, 800 );
-            ( ( Control )m_btnOK ).Size = new System.Drawing.Size( 186, 44 );
-            ( ( Control )m_lblMeasure ).Size = new System.Drawing.Size( 567, 71 );
-            ( ( Control )m_lbxExistingLibraries ).Size = new System.Drawing.Size( 510, 439 );
-            ( ( Control )m_txtbxEnterName ).Size = new System.Drawing.Size( 358, 122 );
+            Size = new System.Drawing.Size( 696, 800 );
+            m_btnOK.Size = new System.Drawing.Size( 186, 44 );
+            m_lblMeasure.Size = new System.Drawing.Size( 567, 71 );
+            m_lbxExistingLibraries.Size = new System.Drawing.Size( 510, 439 );
+            m_txtbxEnterName.Size = new System.Drawing.Size( 358, 122 );
             SetTitleTextSize(new System.Drawing.Size( 173, 21 ));
-            ((Control)m_btnOK).Location = new System.Drawing.Point(498, 744);
-            ((Control)m_lblMeasure).Location = new System.Drawing.Point(36, 91);
-            ((Label)m_lblMeasure).TextAlign = ContentAlignment.TopLeft;
-            ((Control)m_lbxExistingLibraries).Location = new System.Drawing.Point(93, 276);
-            ((Control)m_txtbxEnterName).Location = new System.Drawing.Point(71, 165);
+            m_btnOK.Location = new System.Drawing.Point(498, 744);
+            m_lblMeasure.Location = new System.Drawing.Point(36, 91);
+            m_lblMeasure.TextAlign = ContentAlignment.TopLeft;
+            m_lbxExistingLibraries.Location = new System.Drawing.Point(93, 276);
+            m_txtbxEnterName.Location = new System.Drawing.Point(71, 165);
             SetTitleTextLocation(new System.Drawing.Point(20, 20));
         }
 
@@ -112,7 +112,7 @@ namespace TargetLibrary
             {
                 // Returns the first selected item found. Dictionary order is not guaranteed, so if
                 // several items are selected the one returned is not fixed.
-                foreach (var targetLibrary in _existingLibraries.Where(dude => dude.Value.Selected))
+                foreach (var targetLibrary in _existingLibraries.Where(entry => entry.Value.Selected))
                 {
                     return targetLibrary.Key;
                 }

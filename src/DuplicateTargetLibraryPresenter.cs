@@ -58,7 +58,7 @@ namespace TargetLibrary
                     if (_model.IsLibraryNameUnique(_view.NewLibraryName.Trim()))
                     {
                         _model.SetDuplicateLibraryOptions(_view.NewLibraryName.Trim(), _view.ConvertToXRGA);
-                        ((ShowerWaitDialog)(object)_shower).ShowWaitDialog(new DuplicateLibraryLongTask(), _model,
+                        ((ShowerWaitDialog)_shower).ShowWaitDialog(new DuplicateLibraryLongTask(), _model,
                                                ResourceBundleTargetLibrary.GetResourceBundleTargetLibrary()
                                                    .GetString("DuplicatingTargetLibrary"));
                         _view.SetDialogResult(DialogResult.OK);

@@ -34,13 +34,13 @@ namespace TargetLibrary
             }
 
             // Collects the targets already stored, so the second pass skips them.
-            var pantoneColorsWithSpectra = new List<Target>();
+            var storedTargets = new List<Target>();
             // Targets whose type is supported are stored first, and then the rest. Each target is
             // stored once, and the list order is kept within each pass.
-            ImportXmlTargets(libraryName, targets, pantoneColorsWithSpectra, true);
-            if (pantoneColorsWithSpectra.Count < targets.Count)
+            ImportXmlTargets(libraryName, targets, storedTargets, true);
+            if (storedTargets.Count < targets.Count)
             {
-                ImportXmlTargets(libraryName, targets, pantoneColorsWithSpectra, false);
+                ImportXmlTargets(libraryName, targets, storedTargets, false);
             }
         }
 

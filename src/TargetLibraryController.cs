@@ -192,7 +192,6 @@ namespace TargetLibrary
                     // file that fails to import still moves the default folder to its location.
                     _ats2INIFile.SetImportFileDirectory(strSourceFile);
 
-                    string strFullPathFileName = strSourceFile;
                     // Every file has its own try block, so one failed import is reported and the
                     // loop goes on to the next file. The list is reloaded after each import that
                     // succeeds.
@@ -200,7 +199,7 @@ namespace TargetLibrary
                     {
                         // The controller passes itself as the IValidLibraryNameDeterminer, so the
                         // importer can ask it how to resolve a library name that is already taken.
-                        _targetLibraryImporter.ImportFile(strFullPathFileName, this);
+                        _targetLibraryImporter.ImportFile(strSourceFile, this);
                         this.ReloadListAndRefreshWidgets();
                     }
                     catch (Exception exception)
@@ -208,7 +207,7 @@ namespace TargetLibrary
                         // This uses the text-and-detail overload. The message names the file and
                         // adds the exception message, and the stack trace goes in as the detail.
                         this.m_shower.PopupErrorMessageBox(
-                          String.Format(ResourceBundleTargetLibrary.GetResourceBundleTargetLibrary().GetString("Could not import [ {0} ]"), strFullPathFileName)
+                          String.Format(ResourceBundleTargetLibrary.GetResourceBundleTargetLibrary().GetString("Could not import [ {0} ]"), strSourceFile)
                           + "\r\n" + exception.Message, exception.StackTrace);
                     }
                 }
@@ -857,7 +856,7 @@ namespace TargetLibrary
             }
 
             [Test]
-            public void testDeleteEventHandler_NotCompete()
+            public void testDeleteEventHandler_NotComplete()
             {
                 m_modelMock.m_bIsLastRemoveComplete = false;
                 m_modelMock.m_bIsItemSelectionListSelected = true;
